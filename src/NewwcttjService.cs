@@ -228,7 +228,9 @@ namespace NewwcttjNet
                             if (!(result.CorWord.Count > 0)) result.CorWord.Add(result.ErrWord);
                         }
 
-                        int iPos = tagCheckResultList[j].Pos;
+                        // Pos counts from the start of this chunk, which begins at tCount - pos in
+                        // sentence.
+                        int iPos = tCount - pos + tagCheckResultList[j].Pos;
                         // The error word is widened to at least 3 characters for display. First up
                         // to two following characters are added, counted in EndAdd. Then up to two
                         // preceding ones are added, counted in HeadAdd. A character qualifies only
@@ -236,7 +238,7 @@ namespace NewwcttjNet
                         // characters stop the widening. Example: a 1-character word with two
                         // qualifying characters after it becomes 3 characters, with EndAdd 2 and
                         // HeadAdd 0.
-                        int endPos = tagCheckResultList[j].Pos + result.ErrWord.Length;
+                        int endPos = iPos + result.ErrWord.Length;
                         //补充错词往后的罗马文本
                         if (result.NewErrWord.Length < 3)
                         {
