@@ -12,6 +12,7 @@
 #define MAX_HITS 256
 #define MAX_RUN 64
 #define OUTPUT_SIZE 1024
+#define MAX_DEPTH 256
 
 /* TagCheckResult's layout; the texts are UTF-16. */
 struct tag_check_result
@@ -220,13 +221,13 @@ int CheckLeaderSort(const char *inputStr, char *outputStr)
 
 int IsMatchDot(const char *dotStr)
 {
-    int stack[MAX_HITS], depth = 0, k;
+    int stack[MAX_DEPTH], depth = 0, k;
     uint32_t cp;
     for (const char *p = dotStr; *p != '\0'; p += utf8_next(p, &cp))
     {
         if ((k = match(p, open_marks, PAIR_COUNT)) >= 0)
         {
-            if (depth == MAX_HITS)
+            if (depth == MAX_DEPTH)
                 return 0;
             stack[depth++] = k;
         }
