@@ -30,9 +30,10 @@ static const char *const suggestions[][5] = {
 };
 #define WORD_COUNT (int)(sizeof(wrong_words) / sizeof(wrong_words[0]))
 
-/* Leaders' titles in rank order. */
+/* Leaders' titles in rank order, and the mark that joins them into a run. */
 static const char *const titles[] = { "主席", "总理", "部长", "局长", "处长", "科长" };
 #define TITLE_COUNT (int)(sizeof(titles) / sizeof(titles[0]))
+#define JOIN_MARK "、"
 
 static const char *const open_marks[] = { "（", "《", "“", "‘", "【", "(", "[" };
 static const char *const close_marks[] = { "）", "》", "”", "’", "】", ")", "]" };
@@ -189,9 +190,9 @@ int CheckLeaderSort(const char *inputStr, char *outputStr)
                 sorted = 0;
             ranks[n++] = t;
             q += strlen(titles[t]);
-            if (strncmp(q, "、", strlen("、")) != 0 || match(q + strlen("、"), titles, TITLE_COUNT) < 0)
+            if (strncmp(q, JOIN_MARK, strlen(JOIN_MARK)) != 0 || match(q + strlen(JOIN_MARK), titles, TITLE_COUNT) < 0)
                 break;
-            q += strlen("、");
+            q += strlen(JOIN_MARK);
         }
         if (!sorted)
         {
@@ -200,7 +201,7 @@ int CheckLeaderSort(const char *inputStr, char *outputStr)
             for (int i = 0; i < n; i++)
             {
                 if (i > 0)
-                    strcat(right, "、");
+                    strcat(right, JOIN_MARK);
                 strcat(right, titles[ranks[i]]);
             }
             int len = snprintf(record, sizeof(record), "%d^%d^%.*s^%s.", records + 1, offset, (int)(q - p), p, right);
