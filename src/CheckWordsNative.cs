@@ -101,23 +101,32 @@ namespace NewwcttjNet
         //判断加密狗是否存在
         public CALLS4ReadType _CALLS4ReadType;
         /// <summary>
-        /// Binds every export once, up front. If any name is absent from the library, construction
-        /// throws and the instance is never created.
+        /// Binds every export once, up front. If any name is absent from the library, the library
+        /// is freed again, construction throws and the instance is never created.
         /// </summary>
         public CheckWordsNative(string dllPath)
         {
             _dllInvoke = new DllInvoke(dllPath);
-            // Each cast must match the delegate type passed beside it. The signatures declared
-            // above have to agree with the native exports, or calls corrupt the stack or the
-            // arguments.
-            _getLockLastNumber = (GetLockLastNumber)_dllInvoke.Invoke("GetLockLastNumber", typeof(GetLockLastNumber));
-            _fetchCheckResult = (FetchCheckResult)_dllInvoke.Invoke("FetchCheckResult", typeof(FetchCheckResult));
-            _checkSentence = (CheckSentence)_dllInvoke.Invoke("CheckSentence", typeof(CheckSentence));
-            _checkLeaderSort = (CheckLeaderSort)_dllInvoke.Invoke("CheckLeaderSort", typeof(CheckLeaderSort));
-            _isMatchDot = (IsMatchDot)_dllInvoke.Invoke("IsMatchDot", typeof(IsMatchDot));
-            _isLegalMatchDot = (IsLegalMatchDot)_dllInvoke.Invoke("IsLegalMatchDot", typeof(IsLegalMatchDot));
-            _freeRepeatSentence = (FreeRepeatSentence)_dllInvoke.Invoke("FreeRepeatSentence", typeof(FreeRepeatSentence));
-            _CALLS4ReadType = (CALLS4ReadType)_dllInvoke.Invoke("CALLS4ReadType", typeof(CALLS4ReadType));
+            try
+            {
+                // Each cast must match the delegate type passed beside it. The signatures declared
+                // above have to agree with the native exports, or calls corrupt the stack or the
+                // arguments.
+                _getLockLastNumber = (GetLockLastNumber)_dllInvoke.Invoke("GetLockLastNumber", typeof(GetLockLastNumber));
+                _fetchCheckResult = (FetchCheckResult)_dllInvoke.Invoke("FetchCheckResult", typeof(FetchCheckResult));
+                _checkSentence = (CheckSentence)_dllInvoke.Invoke("CheckSentence", typeof(CheckSentence));
+                _checkLeaderSort = (CheckLeaderSort)_dllInvoke.Invoke("CheckLeaderSort", typeof(CheckLeaderSort));
+                _isMatchDot = (IsMatchDot)_dllInvoke.Invoke("IsMatchDot", typeof(IsMatchDot));
+                _isLegalMatchDot = (IsLegalMatchDot)_dllInvoke.Invoke("IsLegalMatchDot", typeof(IsLegalMatchDot));
+                _freeRepeatSentence = (FreeRepeatSentence)_dllInvoke.Invoke("FreeRepeatSentence", typeof(FreeRepeatSentence));
+                _CALLS4ReadType = (CALLS4ReadType)_dllInvoke.Invoke("CALLS4ReadType", typeof(CALLS4ReadType));
+            }
+            catch (Exception)
+            {
+                // No instance is created to call FreeDLL on, so the library is freed here.
+                _dllInvoke.FreeDllInvoke();
+                throw;
+            }
         }
 
         /// <summary>

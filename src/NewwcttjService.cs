@@ -457,9 +457,15 @@ namespace NewwcttjNet
         /// </summary>
         public static void CloseSDK()
         {
-            // This assumes OpenSDK succeeded. Otherwise _DTNewwcttj is null and this call throws.
-            _DTNewwcttj.FreeDLL();
-            IsDllInit = 0;
+            // Only a loaded library is freed, so a second call, or one after a failed OpenSDK, does
+            // nothing. The wrapper is dropped with it, since its delegates point into the freed
+            // library.
+            if (IsDllInit == 1)
+            {
+                _DTNewwcttj.FreeDLL();
+                _DTNewwcttj = null;
+                IsDllInit = 0;
+            }
         }
     }
 }

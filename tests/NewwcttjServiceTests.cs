@@ -48,10 +48,16 @@ namespace NewwcttjNet.Tests
         public void OpenSDK_LoadsTheEngineFromTheAppFolder_AndCloseSDKFreesIt()
         {
             Assert.True(NewwcttjService.GetWordsCount() > 0);
+            SetDongle(1);
             NewwcttjService.CloseSDK();
             Assert.Equal(0, NewwcttjService.GetWordsCount());
+            Assert.Empty(NewwcttjService.CheckLeaderSort("请部长、主席讲话", 0));
+            // This class's own import keeps the stand-in loaded, so a second free would unload it
+            // and lose its dongle state.
+            NewwcttjService.CloseSDK();
             NewwcttjService.OpenSDK();
             Assert.True(NewwcttjService.GetWordsCount() > 0);
+            Assert.Equal(1, NewwcttjService.CALLS4ReadType());
         }
 
         [Fact]
