@@ -148,8 +148,7 @@ namespace NewwcttjNet
         {
             // A thin pass-through. The meaning of the return code is defined by the native
             // library.
-            int tmp = _isLegalMatchDot(dotStr);
-            return tmp;
+            return _isLegalMatchDot(dotStr);
         }
         /// <summary>
         /// 判断是否是规范的标点串
@@ -158,8 +157,7 @@ namespace NewwcttjNet
         /// <returns></returns>
         public int IsMatchDots(string dotStr)
         {
-            int tmp = _isMatchDot(dotStr);
-            return tmp;
+            return _isMatchDot(dotStr);
         }
         /// <summary>
         /// 领导人排序函数
@@ -171,8 +169,7 @@ namespace NewwcttjNet
         {
             // outputStr must be given enough capacity by the caller, because the native side
             // writes into it. The service passes 1024.
-            int tmp = _checkLeaderSort(inputStr, outputStr);
-            return tmp;
+            return _checkLeaderSort(inputStr, outputStr);
         }
         /// <summary>
         /// 获取词库版本号
@@ -180,8 +177,7 @@ namespace NewwcttjNet
         /// <returns></returns>
         public int GetLockLastNumbers()
         {
-            int tmp = _getLockLastNumber();
-            return tmp;
+            return _getLockLastNumber();
         }
         /// <summary>
         /// 语法检查结果获取
@@ -193,8 +189,7 @@ namespace NewwcttjNet
         {
             // tagCheckresult must point to unmanaged memory at least the size of one
             // TagCheckResult. nFetch is a 1-based index.
-            int tmp = _fetchCheckResult(nFetch, tagCheckresult);
-            return tmp;
+            return _fetchCheckResult(nFetch, tagCheckresult);
         }
         /// <summary>
         /// 通用-语法检查函数
@@ -219,8 +214,7 @@ namespace NewwcttjNet
 
             // The return value is the number of results to fetch. The service reads a negative
             // value as a dongle failure and 1000 as a repeated sentence.
-            int tmp = _checkSentence(callCode, checkString, chkEng, userErr, weight, taiwan, fanTi, leader, profType, userlibname, needsug, bak1, bak2);
-            return tmp;
+            return _checkSentence(callCode, checkString, chkEng, userErr, weight, taiwan, fanTi, leader, profType, userlibname, needsug, bak1, bak2);
         }
 
         /// <summary>
@@ -229,8 +223,7 @@ namespace NewwcttjNet
         /// <returns></returns>
         public int FreeRepeatSentences()
         {
-            int tmp = _freeRepeatSentence();
-            return tmp;
+            return _freeRepeatSentence();
         }
         /// <summary>
         /// 释放DLL
