@@ -217,10 +217,10 @@ namespace NewwcttjNet
                             // throws and the catch ends the whole check.
                             for (int i = 0; i < 160; i = i + 32)
                             {
-                                string item1 = (corWordGBK.Substring(i, 32).Trim('\0').Length > 0) ? corWordGBK.Substring(i, 32).Trim('\0') : string.Empty;
-                                int p = item1.IndexOf('\0');
-                                if (p > -1) item1 = item1.Substring(0, p);
-                                if (!string.IsNullOrEmpty(item1)) result.CorWord.Add(item1);
+                                string suggestion = (corWordGBK.Substring(i, 32).Trim('\0').Length > 0) ? corWordGBK.Substring(i, 32).Trim('\0') : string.Empty;
+                                int p = suggestion.IndexOf('\0');
+                                if (p > -1) suggestion = suggestion.Substring(0, p);
+                                if (!string.IsNullOrEmpty(suggestion)) result.CorWord.Add(suggestion);
                             }
 
                             // If there is no suggestion, the error word itself is used, so CorWord
@@ -299,14 +299,14 @@ namespace NewwcttjNet
         {
             isExistDog = true;
             List<TagCheckResult> checkResultListTemp = new List<TagCheckResult>();
-            TagCheckResult struct1 = new TagCheckResult();
+            TagCheckResult emptyResult = new TagCheckResult();
             // One unmanaged buffer of struct size is reused for every fetch and freed in finally.
-            int iStructSize = Marshal.SizeOf(struct1);//为该结构分配内存大小
-            IntPtr stuctPtr = Marshal.AllocHGlobal(iStructSize);
+            int iStructSize = Marshal.SizeOf(emptyResult);//为该结构分配内存大小
+            IntPtr structPtr = Marshal.AllocHGlobal(iStructSize);
             int iNums = 0;//检查出的结果数
             try
             {
-                Marshal.StructureToPtr(struct1, stuctPtr, true);
+                Marshal.StructureToPtr(emptyResult, structPtr, true);
                 // Once the dongle flag is 0, the native check is never called. -1 is used in its
                 // place and is reported as a dongle failure.
                 if (IsExistDog > 0)//判断检查方式
@@ -339,10 +339,10 @@ namespace NewwcttjNet
                     for (int i = 1; i <= iNums; i++)
                     {
                         //获取每一条检查结果
-                        int tmp = _DTNewwcttj.FetchCheckResults(i, stuctPtr);
+                        int tmp = _DTNewwcttj.FetchCheckResults(i, structPtr);
                         if (tmp > 0)
                         {
-                            var cst = (TagCheckResult)Marshal.PtrToStructure(stuctPtr, typeof(TagCheckResult));
+                            var cst = (TagCheckResult)Marshal.PtrToStructure(structPtr, typeof(TagCheckResult));
                             checkResultListTemp.Add(cst);
                         }
                     }
@@ -354,7 +354,7 @@ namespace NewwcttjNet
             }
             finally
             {
-                Marshal.FreeHGlobal(stuctPtr);
+                Marshal.FreeHGlobal(structPtr);
             }
 
             return checkResultListTemp;
@@ -376,17 +376,17 @@ namespace NewwcttjNet
             // Records are separated by '.' and fields by '^'. Field 1 is the byte offset, field 2
             // is the wrong text and field 3 is the correction. Fewer fields throws, which the
             // caller's catch swallows.
-            string[] tt = rchr.Split('.');
-            foreach (var item in tt)
+            string[] records = rchr.Split('.');
+            foreach (var item in records)
             {
                 if (string.IsNullOrEmpty(item))
                 {
                     continue;
                 }
-                var s = item.Split('^');
-                int start = Convert.ToInt32(s[1]);
-                string s1 = s[2];
-                string s2 = s[3];
+                var fields = item.Split('^');
+                int start = Convert.ToInt32(fields[1]);
+                string errWord = fields[2];
+                string corWord = fields[3];
 
                 CheckResult result = new CheckResult();
                 if (start > 0)
@@ -404,9 +404,9 @@ namespace NewwcttjNet
                 result.level = 1;
                 result.HeadAdd = 0;
                 result.EndAdd = 0;
-                result.NewErrWord = s1;
-                result.ErrWord = s1;
-                result.CorWord = new List<string> { s2 };
+                result.NewErrWord = errWord;
+                result.ErrWord = errWord;
+                result.CorWord = new List<string> { corWord };
                 checkResultListTemp.Add(result);
             }
 
