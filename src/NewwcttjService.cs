@@ -132,7 +132,7 @@ namespace NewwcttjNet
             List<CheckResult> checkResultListTemp = new List<CheckResult>();
             try
             {
-                string[] strArray = GetSentenceArrary(inputStr);
+                string[] strArray = GetSentenceArray(inputStr);
                 foreach (var entry in strArray)
                 {
                     // A 1024-character buffer holds the native result string.
@@ -171,7 +171,7 @@ namespace NewwcttjNet
             {
                 // The text is split into chunks of at most 384 characters, because the native
                 // check works on one chunk at a time.
-                string[] strArray = GetSentenceArrary(sentence);
+                string[] strArray = GetSentenceArray(sentence);
                 foreach (var item in strArray)
                 {
                     List<TagCheckResult> tagCheckResultList = GetCheckResultList(item, callCode, checkExtendInfo, ref isExistDog);
@@ -420,7 +420,7 @@ namespace NewwcttjNet
         /// </summary>
         /// <param name="sentence"></param>
         /// <returns></returns>
-        private static string[] GetSentenceArrary(string sentence)
+        private static string[] GetSentenceArray(string sentence)
         {
             string[] strArray;
             int iCount = 0;
